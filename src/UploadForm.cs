@@ -150,6 +150,7 @@ namespace WikiUploader
 
 			// ファイルのアップロード
 			e.Result = uploader.Upload();
+			e.Cancel = this.uploadWorker.CancellationPending;
 		}
 
 		private void uploadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
