@@ -250,8 +250,7 @@ namespace WikiUploader
 			}
 
 			NameValueCollection nvc = new NameValueCollection();
-			// The QueryString stays on the shared client and is sent with later DownloadString
-			// calls too.
+			// The QueryString stays on the shared client; GetPHPSESSID clears it before the next page.
 			nvc.Add("newpage", HttpUtility.UrlEncode(pageTitle, this.utf8));
 			nvc.Add("wysiwyg", "0");
 			nvc.Add("PHPSESSID", sessionID);
@@ -491,6 +490,7 @@ namespace WikiUploader
 		{
 			action = "";
 
+			this.client.QueryString = new NameValueCollection();
 			string page_addnew = this.DownloadString(this.wikiURL + "new");
 			if (String.IsNullOrEmpty(page_addnew))
 			{

@@ -67,20 +67,21 @@ namespace WikiServer
 		{
 			// Through a proxy the request line holds the whole address, which Url gives with this port.
 			Uri url = new Uri(request.Url, request.RawUrl);
-			// The path is /wiki/new, /wiki/create, /wiki/save or /wiki/pages/N.html.
+			// The path is /wiki/new, /wiki/save or /wiki/pages/N.html. The new-page form is sent back
+			// to /wiki/new with cmd=new, which asks for the edit form of the page it names.
 			string[] path = url.AbsolutePath.Trim('/').Split(new char[] { '/' }, 2);
 			string site = url.GetLeftPart(UriPartial.Authority) + "/" + path[0] + "/";
 			string action = path.Length > 1 ? path[1] : "";
-			if (action == "new")
+			var query = HttpUtility.ParseQueryString(url.Query, Encoding.UTF8);
+			if (action == "new" && query["cmd"] != "new")
 			{
 				string session = Guid.NewGuid().ToString("N");
 				this.sessions.Add(session);
-				Write(response, "<form action=\"" + site + "create\" method=\"get\">"
-					+ Input("PHPSESSID", session) + "<input name=\"newpage\" /></form>");
+				Write(response, "<form action=\"" + site + "new\" method=\"get\">" + Input("PHPSESSID", session)
+					+ Input("cmd", "new") + "<input name=\"newpage\" /></form>");
 			}
-			else if (action == "create")
+			else if (action == "new")
 			{
-				var query = HttpUtility.ParseQueryString(url.Query, Encoding.UTF8);
 				string name = query["newpage"];
 				string key = path[0] + "/" + name;
 				if (String.IsNullOrEmpty(name) || !this.sessions.Contains(query["PHPSESSID"] ?? "")
