@@ -130,7 +130,7 @@ namespace WikiUploader
 			// The same button now cancels. UploadCompleted swaps the handlers back, and both swaps
 			// must stay paired or one click would both start and cancel.
 			this.upload.Click -= this.upload_Click;
-			this.upload.Click += this.stopMenuItem_Click;
+			this.upload.Click += this.stop_Click;
 
 			// Performs asynchronously upload process.
 			this.wikiURL.Enabled = false;
@@ -183,7 +183,7 @@ namespace WikiUploader
 			}
 
 			// 中断ボタンをアップロードボタンに戻す
-			this.upload.Click -= this.stopMenuItem_Click;
+			this.upload.Click -= this.stop_Click;
 			this.upload.Click += this.upload_Click;
 			this.upload.Text = "アップロード(&U)";
 			this.wikiURL.Enabled = true;
@@ -199,7 +199,7 @@ namespace WikiUploader
 			}
 		}
 
-		private void stopMenuItem_Click(object sender, EventArgs e)
+		private void stop_Click(object sender, EventArgs e)
 		{
 			// This only sets CancellationPending. The uploader polls it between pages and inside
 			// its retry loops, so stopping can take several seconds.

@@ -148,10 +148,10 @@ namespace WikiUploader
 							// Column 3 is the source path relative to the extraction folder,
 							// column 2 the page name, and columns 1 and 2 are echoed to the result
 							// log.
-							string[] buff = line.Split('\t');
+							string[] columns = line.Split('\t');
 
 							// 列数がおかしい場合はパスする
-							if (buff.Length < 5)
+							if (columns.Length < 5)
 							{
 								continue;
 							}
@@ -162,7 +162,7 @@ namespace WikiUploader
 							// The trailing separator keeps a sibling folder sharing the prefix
 							// from matching. Paths that escape through ".." are skipped.
 							string baseFolder = Path.GetFullPath(this.tempFolder + "\\");
-							string pureFile = Path.GetFullPath(this.tempFolder + "\\" + buff[3]);
+							string pureFile = Path.GetFullPath(this.tempFolder + "\\" + columns[3]);
 							if (!pureFile.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
 							{
 								continue;
@@ -191,7 +191,7 @@ namespace WikiUploader
 							}
 
 							// 新規ページに置かれているページ名(入力項目内のURLエンコードに使用)
-							string newpageName = buff[2];
+							string newpageName = columns[2];
 							if (String.IsNullOrEmpty(newpageName))
 							{
 								continue;
@@ -210,11 +210,11 @@ namespace WikiUploader
 							// ファイルの引越し結果ログ書き込みリソース作成
 							if (String.IsNullOrEmpty(dataFile))
 							{
-								resultWriter.WriteLine(buff[1] + "\t" + buff[2] + "\t" + " 失敗");
+								resultWriter.WriteLine(columns[1] + "\t" + columns[2] + "\t" + " 失敗");
 							}
 							else
 							{
-								resultWriter.WriteLine(buff[1] + "\t" + buff[2] + "\t" + dataFile);
+								resultWriter.WriteLine(columns[1] + "\t" + columns[2] + "\t" + dataFile);
 							}
 
 							resultWriter.Flush();
