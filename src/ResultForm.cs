@@ -43,8 +43,7 @@ namespace WikiUploader
 				try
 				{
 					System.Threading.Thread.Sleep(100);
-					StreamReader reader = new StreamReader(dataFilePath);
-					return reader;
+					return new StreamReader(dataFilePath);
 				}
 				catch (IOException)
 				{

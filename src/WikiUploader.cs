@@ -281,8 +281,7 @@ namespace WikiUploader
 						filePath = folderName + fileTitle + count.ToString() + extension;
 					}
 
-					StreamWriter sw = new StreamWriter(filePath);
-					return sw;
+					return new StreamWriter(filePath);
 				}
 				catch
 				{
@@ -324,11 +323,10 @@ namespace WikiUploader
 			}
 
 			// 送信入力を準備
-			Encoding ascii = Encoding.ASCII;
 			// Every value is UTF-8 URL-encoded, so the body is pure ASCII and ContentLength equals
 			// its byte count.
 			byte[] data
-				= ascii.GetBytes("pagename=" + HttpUtility.UrlEncode(pageName, this.utf8)
+				= Encoding.ASCII.GetBytes("pagename=" + HttpUtility.UrlEncode(pageName, this.utf8)
 								+ "&seed=" + HttpUtility.UrlEncode(seed, this.utf8)
 								+ "&source=" + HttpUtility.UrlEncode(dataFileText, this.utf8)
 								+ "&xmlrpcping=on&tags");
@@ -404,8 +402,7 @@ namespace WikiUploader
 				try
 				{
 					System.Threading.Thread.Sleep(100);
-					StreamReader reader = new StreamReader(dataFilePath);
-					return reader;
+					return new StreamReader(dataFilePath);
 				}
 				catch (IOException)
 				{
